@@ -135,12 +135,11 @@ public class FacebookLoginController : MonoBehaviour
     {
         if(canCloseOnClick)
         {
-            UIManager.PopScreen();
-            
-            // ScreenHolder may already be destroyed when this runs from a late callback, hence the
-            // check.
-            if(ScreenHolder)
+            // ScreenHolder may already be closed (inactive until the frame ends) or destroyed when
+            // this runs from a late callback, hence the check, so the screen is popped only once.
+            if(ScreenHolder && ScreenHolder.activeSelf)
             {
+                UIManager.PopScreen();
                 ScreenHolder.SetActive(false);
                 Destroy(ScreenHolder);
             }

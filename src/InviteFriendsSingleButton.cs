@@ -38,7 +38,7 @@ public class InviteFriendsSingleButton : MonoBehaviour {
 	{
 		if(Singleton<SocialManager>.Instance.IsLoggedInVisual == false)
 		{
-            FacebookLoginController.ShowCheckVersion(ScreenSource, OnLoginDialogComplete);
+            FacebookLoginController.ShowCheckVersion(ScreenSource, () => { onComplete(); OnLoginDialogComplete(); });
 		}
 		else
 		{

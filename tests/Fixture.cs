@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.CompilerServices;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -28,12 +29,9 @@ public abstract class GameTest : IDisposable
 		Driver.Frame();
 	}
 
-	static string Root()
+	static string Root([CallerFilePath] string self = null)
 	{
-		string dir = AppContext.BaseDirectory;
-		while (!File.Exists(Path.Combine(dir, "Game.sln")))
-			dir = Path.GetDirectoryName(dir);
-		return dir;
+		return Path.GetDirectoryName(Path.GetDirectoryName(self));
 	}
 
 	public void Dispose()

@@ -1,0 +1,59 @@
+using UnityEngine;
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// The back key and the network state. The game's start object creates the one AppHelper.
+/// </summary>
+public class AppHelper : MonoBehaviour
+{
+	public static event Action OnBackPressed;
+
+	static List<Action> waitingForNetwork = new List<Action>();
+
+	public static bool IsNetworkReachable
+	{
+		get { return Application.internetReachability != NetworkReachability.NotReachable; }
+	}
+
+	/// <summary>
+	/// Runs the action now when the network is up. Otherwise tells the player (message, or the
+	/// standard notice when null) and runs it once the network is back.
+	/// </summary>
+	public static void ExecuteWhenNetworkReachable(Action action, string message = null)
+	{
+		if (IsNetworkReachable)
+		{
+			action();
+			return;
+		}
+
+		if (message == null)
+		{
+			NativeNotification.ShowNetworkNotReachable();
+		}
+		else
+		{
+			NativeNotification.Show("No connection", message);
+		}
+		waitingForNetwork.Add(action);
+	}
+
+	void Update()
+	{
+		if (Input.GetKeyDown(KeyCode.Escape) && OnBackPressed != null)
+		{
+			OnBackPressed();
+		}
+
+		if (waitingForNetwork.Count > 0 && IsNetworkReachable)
+		{
+			Action[] actions = waitingForNetwork.ToArray();
+			waitingForNetwork.Clear();
+			foreach (Action action in actions)
+			{
+				action();
+			}
+		}
+	}
+}

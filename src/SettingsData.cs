@@ -1,0 +1,45 @@
+using UnityEngine;
+using System.IO;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+/// <summary>
+/// The stored remote settings: settings.json in the data folder, one flat object, read on each call.
+/// </summary>
+public static class SettingsData
+{
+	/// <summary>
+	/// The value as text (JSON text for lists and objects); def when the file or key is missing.
+	/// </summary>
+	public static string GetDefault(string key, string def = null)
+	{
+		string path = Path.Combine(Application.persistentDataPath, "settings.json");
+		if (!File.Exists(path))
+		{
+			return def;
+		}
+
+		JToken value = JObject.Parse(File.ReadAllText(path))[key];
+		if (value == null || value.Type == JTokenType.Null)
+		{
+			return def;
+		}
+		return value.Type == JTokenType.String ? (string)value : value.ToString(Formatting.None);
+	}
+
+	public static int GetDefaultInt(string key, int def)
+	{
+		int value;
+		return int.TryParse(GetDefault(key), out value) ? value : def;
+	}
+
+	public static bool GetDefaultBool(string key, bool def)
+	{
+		string value = GetDefault(key);
+		if (value == null)
+		{
+			return def;
+		}
+		return value == "1" || value.ToLower() == "true";
+	}
+}

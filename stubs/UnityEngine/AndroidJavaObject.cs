@@ -1,0 +1,34 @@
+// Part of the Unity engine stand-in: a Java object on the device; calls are logged, bool answers come from the driver.
+using System;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public class AndroidJavaObject
+	{
+		internal string className;
+
+		public AndroidJavaObject(string className) { this.className = className; }
+
+		public void Call(string methodName, params object[] args)
+		{
+			Driver.Log(("Android " + methodName + " " + string.Join(" ", args.Select(a => Convert.ToString(a)))).TrimEnd());
+		}
+
+		public T Call<T>(string methodName, params object[] args)
+		{
+			Call(methodName, args);
+			bool answer;
+			if (typeof(T) == typeof(bool))
+				return (T)(object)(Driver.androidAnswers.TryGetValue(methodName, out answer) && answer);
+			return default(T);
+		}
+
+		public T GetStatic<T>(string fieldName)
+		{
+			if (typeof(T) == typeof(AndroidJavaObject))
+				return (T)(object)new AndroidJavaObject(className + "." + fieldName);
+			return default(T);
+		}
+	}
+}

@@ -1,0 +1,7 @@
+// Part of the Unity engine stand-in: a silent sound clip placeholder.
+namespace UnityEngine
+{
+	public class AudioClip : Object
+	{
+	}
+}

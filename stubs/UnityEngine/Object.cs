@@ -1,0 +1,39 @@
+// Part of the Unity engine stand-in: base of every engine object, with Unity's null rules (a destroyed object equals null).
+using System.Linq;
+
+namespace UnityEngine
+{
+	public class Object
+	{
+		private string objectName;
+		internal bool destroyed;
+
+		public virtual string name { get { return objectName; } set { objectName = value; } }
+
+		static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
+
+		public static implicit operator bool(Object o) { return !IsNull(o); }
+
+		public static bool operator ==(Object a, Object b)
+		{
+			bool an = IsNull(a), bn = IsNull(b);
+			return an || bn ? an && bn : ReferenceEquals(a, b);
+		}
+
+		public static bool operator !=(Object a, Object b) { return !(a == b); }
+		public override bool Equals(object other) { return ReferenceEquals(this, other); }
+		public override int GetHashCode() { return base.GetHashCode(); }
+		public override string ToString() { return name + " (" + GetType().Name + ")"; }
+
+		public static void Destroy(Object obj) { Engine.Destroy(obj); }
+		public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Instantiate(original); }
+		public static Object Instantiate(Object original) { return Engine.Instantiate(original); }
+
+		public static T FindObjectOfType<T>() { return FindObjectsOfType<T>().FirstOrDefault(); }
+
+		public static T[] FindObjectsOfType<T>()
+		{
+			return Engine.components.Where(c => !c.destroyed && c is T && c.gameObject.activeInHierarchy).Cast<T>().ToArray();
+		}
+	}
+}

@@ -1,0 +1,8 @@
+// Part of the Unity engine stand-in: the current stack trace as text.
+namespace UnityEngine
+{
+	public static class StackTraceUtility
+	{
+		public static string ExtractStackTrace() { return new System.Diagnostics.StackTrace(1).ToString(); }
+	}
+}

@@ -1,0 +1,10 @@
+// Part of the Unity engine stand-in: a coroutine wait of some seconds of game time.
+namespace UnityEngine
+{
+	public sealed class WaitForSeconds : YieldInstruction
+	{
+		internal float seconds;
+
+		public WaitForSeconds(float seconds) { this.seconds = seconds; }
+	}
+}
