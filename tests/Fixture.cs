@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -25,6 +26,7 @@ public abstract class GameTest : IDisposable
 			File.Copy(file, Path.Combine(Data, Path.GetFileName(file)));
 		Driver.DataPath = Data;
 		Driver.Reset();
+		ClearStatics();
 		Driver.Spawn<GameStart>();
 		Driver.Frame();
 	}
@@ -34,8 +36,25 @@ public abstract class GameTest : IDisposable
 		return Path.GetDirectoryName(Path.GetDirectoryName(self));
 	}
 
+	/// <summary>
+	/// What a test leaves in the game's statics (queued dialogs, actions waiting for the network,
+	/// the test-only paid store) would leak into the next one.
+	/// </summary>
+	static void ClearStatics()
+	{
+		QuavilixBillingManager.TestPaid = false;
+		Static<System.Collections.IList>(typeof(AppHelper), "waitingForNetwork").Clear();
+		Static<Queue<Action>>(typeof(CanvasNativeNotificationController), "pendingNotifications").Clear();
+	}
+
+	static T Static<T>(Type type, string field)
+	{
+		return (T)type.GetField(field, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+	}
+
 	public void Dispose()
 	{
+		ClearStatics();
 		Driver.Reset();
 		Directory.Delete(Data, true);
 	}
