@@ -83,6 +83,7 @@ public class BombAboutToExplodeController : MonoBehaviour
 	IEnumerator GiveUpInternal()
 	{
 		yield return StartCoroutine(CloseInternal());
+		UIManager.PopScreen();
 		GameObject.Destroy(this.gameObject);
 	}
 

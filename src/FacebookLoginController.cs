@@ -263,6 +263,7 @@ public class FacebookLoginController : MonoBehaviour
     void HandleOnScoresUpdate(bool isSuccess)
     {
         ScoresDataHelper.OnScoresUpdate -= HandleOnScoresUpdate;
+        UIUtils.HideLoading();
 
         canCloseOnClick=true;
         HandleOnCloseClicked(null);

@@ -130,13 +130,15 @@ public class MapFriendsController : MonoBehaviour
         targetLevel.GetComponent<Animator>().SetTrigger("UnlockLevel");
 
         var targetContainer = targetLevel.GetComponentInChildren< MapFriendsController>();
-        targetContainer.ClearProfiles();
-        targetContainer.AddProfileObject(MyProfile);
-        targetContainer.UpdateFriendImages();
-
         // Ownership of the avatar moves to the target container, so this container forgets it.
+        var myProfile = MyProfile;
         FriendProfiles.Remove(MyProfile);
         MyProfile = null;
+        targetContainer.ClearProfiles();
+        targetContainer.AddProfileObject(myProfile);
+        targetContainer.MyProfile = myProfile;
+        targetContainer.UpdateFriendImages();
+
         moveAnimInProgress = false;
     }
 
