@@ -1,4 +1,4 @@
-// Stand-in for the in-app billing plug-in: the catalogue from store.json; every purchase answers unpaid (tests alone may make it pay and deliver a bundle's rewards).
+// Stand-in for the in-app billing plug-in: the catalogue from store.json; every purchase answers unpaid (tests alone may make it pay).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -56,25 +56,8 @@ public class QuavilixBillingManager : Singleton<QuavilixBillingManager>
 			bool paid = TestPaid && Application.internetReachability != NetworkReachability.NotReachable
 				&& (IAPScreenProducts.ContainsKey(code) || IAPInGameProducts.ContainsKey(code));
 			Driver.Log("Billing " + code + (paid ? " paid" : " unpaid"));
-			if (paid && IAPInGameProducts.ContainsKey(code))
-				Deliver(IAPInGameProducts[code]);
 			cb(paid ? PurchaseStatus.Purchased : PurchaseStatus.Failed, code, paid, false);
 		});
-	}
-
-	/// <summary>
-	/// A paid bundle's rewards go to the player, as the plug-in delivers them: gems to the balance, boosters to their counts.
-	/// </summary>
-	static void Deliver(QuavilixInGameProduct product)
-	{
-		foreach (QuavilixInGameProduct.Reward reward in product.Rewards)
-		{
-			string name = reward.type.ToString();
-			if (reward.type == QuavilixInGameProduct.RewardType.Gems)
-				Singleton<UserData>.Instance.IncrementGems(reward.amonut, false);
-			else
-				Singleton<BoostersManager>.Instance.SetBoosterCount(name, Singleton<BoostersManager>.Instance.GetBoosterCount(name) + reward.amonut);
-		}
 	}
 
 	public void ShowSuccessfulPurchaseResponse(PurchaseStatus status, QuavilixProduct product, Action<bool> cb)

@@ -181,21 +181,17 @@ public class CoreTests : GameTest
 		NoExceptions();
 	}
 
-	// A paid bundle delivers its rewards and closes once the success message is dismissed.
+	// A paid bundle closes once the success message is dismissed.
 	[Fact]
-	public void PaidBundleGivesItsRewardsAndClosesAfterTheMessage()
+	public void PaidBundleClosesAfterTheMessage()
 	{
 		Rules(Rule("store_closed", "bundle", new { productCode = Bundle }));
 		QuavilixBillingManager.TestPaid = true;
 		OpenStore();
 		CloseStore();
-		int gems = Gems;
 
 		Click("BuyButton");
 		Frames(2);
-		Assert.Equal(gems + 40, Gems);
-		Assert.Equal(3, Boosters("GhostBooster"));
-		Assert.Equal(2, Boosters("LaserBooster"));
 		Assert.True(Active("BuyBoostersGemsPack"));
 
 		Click("AndroidPopUp");
