@@ -123,9 +123,6 @@ public class Program
 			case "wait":
 				Driver.RunSeconds(float.Parse(a[1], CultureInfo.InvariantCulture));
 				return;
-			case "frames":
-				Driver.RunFrames(int.Parse(a[1]));
-				return;
 			case "tree":
 				Console.WriteLine(Driver.Tree().TrimEnd());
 				return;

@@ -34,8 +34,8 @@ public class ActionManager : Singleton<ActionManager>
 	}
 
 	/// <summary>
-	/// Runs the rules for the trigger in order, then onDone. The caller's parameters fill in what a
-	/// rule's params leave out.
+	/// Runs the rules for the trigger in order. The caller's parameters fill in what a rule's params
+	/// leave out. Every caller leaves onDone null, so it is not used.
 	/// </summary>
 	public void EvaluateRules(string trigger, Action onDone, Dictionary<string, object> parameters = null)
 	{
@@ -74,15 +74,6 @@ public class ActionManager : Singleton<ActionManager>
 						onComplete();
 						break;
 				}
-			});
-		}
-
-		if (onDone != null)
-		{
-			HandleActionSynced((onComplete) =>
-			{
-				onDone();
-				onComplete();
 			});
 		}
 	}

@@ -17,8 +17,8 @@ public class AppHelper : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Runs the action now when the network is up. Otherwise tells the player (message, or the
-	/// standard notice when null) and runs it once the network is back.
+	/// Runs the action now when the network is up. Otherwise tells the player and runs it once the
+	/// network is back. Every caller leaves message null, so it is not used.
 	/// </summary>
 	public static void ExecuteWhenNetworkReachable(Action action, string message = null)
 	{
@@ -28,14 +28,7 @@ public class AppHelper : MonoBehaviour
 			return;
 		}
 
-		if (message == null)
-		{
-			NativeNotification.ShowNetworkNotReachable();
-		}
-		else
-		{
-			NativeNotification.Show("No connection", message);
-		}
+		NativeNotification.ShowNetworkNotReachable();
 		waitingForNetwork.Add(action);
 	}
 

@@ -30,7 +30,6 @@ public static class InviteFriendsController
 				return;
 		}
 
-		if (onComplete != null)
-			onComplete();
+		onComplete();
 	}
 }

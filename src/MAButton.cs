@@ -12,7 +12,6 @@ public class MAButton : MonoBehaviour
 
 	public bool Enabled
 	{
-		get { return buttonEnabled; }
 		set { buttonEnabled = value; }
 	}
 

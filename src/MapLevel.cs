@@ -13,7 +13,7 @@ public class MapLevel : MonoBehaviour
 	void Start()
 	{
 		Friends.SetLevel(Level);
-		// Starts the container empty, as a move to this level does.
+		// Starts the container empty, with no avatar of the player's, as a move to this level does.
 		Friends.ClearProfiles();
 
 		if (Level == Singleton<GameManager>.Instance.CurrentLevel)

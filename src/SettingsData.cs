@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.IO;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 /// <summary>
@@ -9,7 +8,7 @@ using Newtonsoft.Json.Linq;
 public static class SettingsData
 {
 	/// <summary>
-	/// The value as text (JSON text for lists and objects); def when the file or key is missing.
+	/// The value as text; def when the file or key is missing.
 	/// </summary>
 	public static string GetDefault(string key, string def = null)
 	{
@@ -19,12 +18,8 @@ public static class SettingsData
 			return def;
 		}
 
-		JToken value = JObject.Parse(File.ReadAllText(path))[key];
-		if (value == null || value.Type == JTokenType.Null)
-		{
-			return def;
-		}
-		return value.Type == JTokenType.String ? (string)value : value.ToString(Formatting.None);
+		string value = (string)JObject.Parse(File.ReadAllText(path))[key];
+		return value ?? def;
 	}
 
 	public static int GetDefaultInt(string key, int def)

@@ -5,9 +5,7 @@ using System.Collections.Generic;
 /// <summary>
 /// The player's social side: sign-in through the provider, the one-time login reward, the friends
 /// and scores loaded after it, and the texts of outgoing requests. A successful sign-in is
-/// announced once the friends have loaded, so the requests that listeners then fetch find their
-/// senders and answer a frame after any popup opened by the announcement has started; scores load
-/// last, since a score row needs its friend.
+/// announced once the friends have loaded; scores load last, since a score row needs its friend.
 /// </summary>
 public class SocialManager : Singleton<SocialManager>
 {
@@ -23,12 +21,9 @@ public class SocialManager : Singleton<SocialManager>
 	private ScoresDataHelper scores = new ScoresDataHelper();
 	private bool loggedIn;
 
-	/// <summary>
-	/// False while no SocialManager exists, so asking never creates one.
-	/// </summary>
 	public static bool IsLoggedIn
 	{
-		get { return Singleton<SocialManager>.InstanceExists && Singleton<SocialManager>.Instance.loggedIn; }
+		get { return Singleton<SocialManager>.Instance.loggedIn; }
 	}
 
 	public ISocialProvider Provider
@@ -56,7 +51,7 @@ public class SocialManager : Singleton<SocialManager>
 	/// </summary>
 	public string UserName
 	{
-		get { return loggedIn ? provider.Name ?? string.Empty : string.Empty; }
+		get { return loggedIn ? provider.Name : string.Empty; }
 	}
 
 	public string UserFbId
@@ -83,7 +78,6 @@ public class SocialManager : Singleton<SocialManager>
 					Singleton<UserData>.Instance.IncrementGems(SettingsData.GetDefaultInt("fb_login_gems_reward", 5), false);
 				}
 
-				Singleton<AnalyticsManager>.Instance.Track("viber_login", new Dictionary<string, string> { { "source", source } });
 				RefreshInboxOutboxTexts();
 				provider.GetFriends(OnFriendsLoaded);
 			}

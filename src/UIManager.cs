@@ -1,4 +1,3 @@
-using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>
@@ -21,8 +20,7 @@ public class UIManager : Singleton<UIManager>
 	}
 
 	/// <summary>
-	/// isPopup: true for the small in-game popups and dialogs, false for the full screens (store,
-	/// login, requests). It is only a label; every screen goes on the same stack.
+	/// No caller fixes what the flag means, so it is not used; every screen goes on the same stack.
 	/// </summary>
 	public static void PushScreen(string screenId, bool isPopup = true)
 	{
@@ -32,10 +30,7 @@ public class UIManager : Singleton<UIManager>
 	public static void PopScreen()
 	{
 		List<string> stack = Singleton<UIManager>.Instance.screens;
-		if (stack.Count > 0)
-		{
-			stack.RemoveAt(stack.Count - 1);
-		}
+		stack.RemoveAt(stack.Count - 1);
 	}
 
 	public void ShowScreenInAppGems(string source)

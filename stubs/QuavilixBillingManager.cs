@@ -53,8 +53,7 @@ public class QuavilixBillingManager : Singleton<QuavilixBillingManager>
 		Driver.Log("Billing purchase " + code + " from " + source);
 		Driver.NextFrame(() =>
 		{
-			bool paid = TestPaid && Application.internetReachability != NetworkReachability.NotReachable
-				&& (IAPScreenProducts.ContainsKey(code) || IAPInGameProducts.ContainsKey(code));
+			bool paid = TestPaid && Application.internetReachability != NetworkReachability.NotReachable;
 			Driver.Log("Billing " + code + (paid ? " paid" : " unpaid"));
 			cb(paid ? PurchaseStatus.Purchased : PurchaseStatus.Failed, code, paid, false);
 		});

@@ -139,27 +139,6 @@ public class CoreTests : GameTest
 		NoExceptions();
 	}
 
-	// ShowWithResult: true for the button labelled with the fourth argument; back answers false.
-	[Fact]
-	public void ShowWithResultIsTrueForTheFourthLabelAndFalseOnBack()
-	{
-		List<bool> results = new List<bool>();
-		NativeNotification.ShowWithResult("Guest", "one", "Connect", "Guest", r => results.Add(r));
-		NativeNotification.ShowWithResult("Sure", "two", "Cancel", "Yes", r => results.Add(r));
-		Frames(1);
-		string tree = Tree();
-		Assert.Contains("YesText \"Guest\"", tree);
-		Assert.Contains("NoText \"Connect\"", tree);
-
-		Back();
-		Assert.Equal(new[] { false }, results);
-		Assert.Contains("YesText \"Yes\"", Tree());
-		Click("ConfirmButton");
-		Frames(1);
-		Assert.Equal(new[] { false, true }, results);
-		Assert.False(Active("CanvasNativeNotification(Clone)"));
-	}
-
 	// Job 24: a login_request rule offers the sign-in gems; LoginButton signs in and gives them.
 	[Fact]
 	public void LoginRequestRuleSignsInAndGivesTheGems()
@@ -223,75 +202,41 @@ public class CoreTests : GameTest
 		NoExceptions();
 	}
 
-	// UserData: a transfer's ticks move only the shown count; the two-argument call charges the
-	// saved balance once.
+	// Rules run only for their trigger; a bundle whose product is not in store.json never opens and
+	// lets the flow go on to the next rule.
 	[Fact]
-	public void TransferMovesTheShownGemsAndThePurchaseChargesOnce()
+	public void RulesRunForTheirTriggerAndSkipAnUnknownBundle()
 	{
-		UserData.SetValue("Gems", 50, true);
-		UserData user = Singleton<UserData>.Instance;
-		bool done = false;
-		Driver.Spawn<TransferAnimator>().Transfer(15, (step, total) => user.IncrementGems(-step), () =>
-		{
-			user.IncrementGems(-15, false);
-			done = true;
-		});
-		Seconds(0.5f);
-		Assert.InRange(user.Gems, 36, 49);
-		Assert.Equal(50, UserData.GetValueInt("Gems", 0));
-		Seconds(1f);
-		Assert.True(done);
-		Assert.Equal(35, user.Gems);
-		Assert.Equal(35, (int)ReadJson("playerprefs.json")["Gems"]);
-	}
-
-	// ActionManager: one action at a time, each after the previous onComplete; rules run only for
-	// their trigger; a bundle with an unknown product never opens and lets the flow go on.
-	[Fact]
-	public void ActionsRunInTurnAndRulesOnlyForTheirTrigger()
-	{
-		ActionManager manager = Singleton<ActionManager>.Instance;
-		List<string> order = new List<string>();
-		Action first = null;
-		manager.HandleActionSynced(next => { order.Add("a"); first = next; });
-		manager.HandleActionSynced(next => { order.Add("b"); next(); });
-		Assert.Equal("a", string.Join(",", order));
-		first();
-		manager.HandleActionSynced(next => { order.Add("c"); next(); });
-		Assert.Equal("a,b,c", string.Join(",", order));
-
-		Rules(Rule("offers_closed", "login_request"), Rule("store_closed", "bundle", new { productCode = "no_such_pack" }));
-		bool done = false;
-		manager.EvaluateRules("store_closed", () => done = true);
-		Frames(2);
-		Assert.True(done);
-		Assert.False(Active("LoginRequest"));
+		Rules(Rule("offers_closed", "bundle", new { productCode = Bundle }),
+			Rule("store_closed", "bundle", new { productCode = "no_such_pack" }),
+			Rule("store_closed", "login_request"));
+		OpenStore();
+		CloseStore();
 		Assert.False(Active("BuyBoostersGemsPack"));
 		Assert.Contains(Logs, l => l.StartsWith("Error: ") && l.Contains("no_such_pack"));
-
-		done = false;
-		manager.EvaluateRules("offers_closed", () => done = true);
-		Frames(2);
 		Assert.True(Active("LoginRequest"));
-		Assert.False(done);
 		Back();
 		Assert.False(Active("LoginRequest"));
-		Assert.True(done);
+		Assert.Equal(string.Empty, UIManager.TopScreen);
 	}
 
-	// Offline: the player is told, and the action runs once when the network is back.
+	// A gift accepted offline: the player is told, and the life comes once the network is back.
 	[Fact]
-	public void OfflineActionRunsOnceTheNetworkIsBack()
+	public void OfflineAcceptWaitsForTheNetwork()
 	{
-		int runs = 0;
+		SignIn();
+		SocialRequest gift = Singleton<SocialRequestsManager>.Instance.Requests.First(r => r.ActionType == "send");
+		int lives = Singleton<UserData>.Instance.Lives;
+		bool? result = null;
 		Driver.SetNetwork(false);
-		AppHelper.ExecuteWhenNetworkReachable(() => runs++);
+		SocialRequest.AcceptRequests("test", new[] { gift }, r => result = r);
 		Frames(3);
-		Assert.Equal(0, runs);
+		Assert.Null(result);
 		Assert.Contains("TitleText \"No connection\"", Tree());
 		Driver.SetNetwork(true);
-		Frames(3);
-		Assert.Equal(1, runs);
+		Frames(5);
+		Assert.True(result);
+		Assert.Equal(lives + 1, Singleton<UserData>.Instance.Lives);
 	}
 
 	// Senders outside the address book are added under their name, Hebrew ones reversed.

@@ -5,7 +5,7 @@ namespace UnityEngine
 {
 	public class AndroidJavaClass : AndroidJavaObject, IDisposable
 	{
-		public AndroidJavaClass(string className) : base(className)
+		public AndroidJavaClass(string className)
 		{
 		}
 

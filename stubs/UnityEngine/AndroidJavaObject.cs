@@ -6,10 +6,6 @@ namespace UnityEngine
 {
 	public class AndroidJavaObject
 	{
-		internal string className;
-
-		public AndroidJavaObject(string className) { this.className = className; }
-
 		public void Call(string methodName, params object[] args)
 		{
 			Driver.Log(("Android " + methodName + " " + string.Join(" ", args.Select(a => Convert.ToString(a)))).TrimEnd());
@@ -19,16 +15,9 @@ namespace UnityEngine
 		{
 			Call(methodName, args);
 			bool answer;
-			if (typeof(T) == typeof(bool))
-				return (T)(object)(Driver.androidAnswers.TryGetValue(methodName, out answer) && answer);
-			return default(T);
+			return (T)(object)(Driver.androidAnswers.TryGetValue(methodName, out answer) && answer);
 		}
 
-		public T GetStatic<T>(string fieldName)
-		{
-			if (typeof(T) == typeof(AndroidJavaObject))
-				return (T)(object)new AndroidJavaObject(className + "." + fieldName);
-			return default(T);
-		}
+		public T GetStatic<T>(string fieldName) { return (T)(object)new AndroidJavaObject(); }
 	}
 }

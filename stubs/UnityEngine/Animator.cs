@@ -13,7 +13,7 @@ namespace UnityEngine
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
-			return new AnimatorStateInfo { normalizedTime = stateTime / 1f };
+			return new AnimatorStateInfo { normalizedTime = stateTime };
 		}
 	}
 }

@@ -1,7 +1,7 @@
 // Part of the Unity engine stand-in: scene loading (scenes are built from their scripts), URLs, network state, data folder.
 namespace UnityEngine
 {
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+	public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
 	public static class Application
 	{

@@ -1,8 +1,8 @@
 // Part of the Unity engine stand-in: an asynchronous scene load, done in the next frame.
 namespace UnityEngine
 {
-	public class AsyncOperation : YieldInstruction
+	public class AsyncOperation
 	{
-		public bool isDone { get; internal set; }
+		internal bool isDone;
 	}
 }

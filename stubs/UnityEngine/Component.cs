@@ -8,7 +8,6 @@ namespace UnityEngine
 
 		public GameObject gameObject { get { return owner; } }
 		public Transform transform { get { return owner.transform; } }
-		public override string name { get { return owner.name; } set { owner.name = value; } }
 		internal virtual bool Enabled { get { return true; } }
 
 		public T GetComponent<T>() { return owner.GetComponent<T>(); }

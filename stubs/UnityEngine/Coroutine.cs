@@ -1,13 +1,12 @@
 // Part of the Unity engine stand-in: a running coroutine (see MonoBehaviour.StartCoroutine).
 using System.Collections;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public sealed class Coroutine : YieldInstruction
+	public sealed class Coroutine
 	{
 		internal MonoBehaviour owner;
-		internal Stack<IEnumerator> stack = new Stack<IEnumerator>();
+		internal IEnumerator routine;
 		internal object wait;
 		internal float until;
 		internal int frame;

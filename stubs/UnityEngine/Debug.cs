@@ -3,12 +3,11 @@ using System;
 
 namespace UnityEngine
 {
-	public enum LogType { Error, Assert, Warning, Log, Exception }
+	public enum LogType { Exception }
 
 	public static class Debug
 	{
 		public static void Log(object message) { Driver.Log(Convert.ToString(message)); }
-		public static void LogWarning(object message) { Driver.Log("Warning: " + message); }
 		public static void LogError(object message) { Driver.Log("Error: " + message); }
 		public static void LogException(Exception exception) { Driver.Log("Exception: " + exception); }
 	}

@@ -10,7 +10,7 @@ namespace UnityEngine
 	public static class Driver
 	{
 		internal static Dictionary<string, bool> androidAnswers = new Dictionary<string, bool>();
-		internal static bool networkOn = true, paused;
+		internal static bool networkOn = true;
 
 		public static string DataPath { get; set; }
 		public static List<string> Logs { get; } = new List<string>();
@@ -27,7 +27,6 @@ namespace UnityEngine
 			Logs.Clear();
 			androidAnswers.Clear();
 			networkOn = true;
-			paused = false;
 			PlayerPrefs.Load();
 		}
 
@@ -73,9 +72,8 @@ namespace UnityEngine
 
 		public static void SetPaused(bool paused)
 		{
-			Driver.paused = paused;
 			foreach (var c in Engine.components.ToList())
-				if (c.awoken && !c.destroyed && c.gameObject.activeInHierarchy)
+				if (c.awoken && c.gameObject.activeInHierarchy)
 					Engine.Send(c, "OnApplicationPause", paused);
 		}
 
@@ -93,8 +91,7 @@ namespace UnityEngine
 					var p = c.GetType().GetProperty("text", BindingFlags.Public | BindingFlags.Instance);
 					if (p != null && p.PropertyType == typeof(string) && p.GetValue(c) != null)
 						text.Append(" \"").Append(p.GetValue(c)).Append('"');
-					var s = c.GetType().GetProperty("sprite", BindingFlags.Public | BindingFlags.Instance) ?? c.GetType().GetProperty("Sprite", BindingFlags.Public | BindingFlags.Instance);
-					var sprite = s != null && s.PropertyType == typeof(Sprite) ? (Sprite)s.GetValue(c) : null;
+					var sprite = (c as SpriteRenderer)?.sprite;
 					if (sprite != null)
 						text.Append(" [").Append(sprite.name).Append(']');
 				}

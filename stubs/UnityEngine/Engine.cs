@@ -14,7 +14,7 @@ namespace UnityEngine
 		internal static List<GameObject> objects = new List<GameObject>();
 		internal static List<Component> components = new List<Component>();
 		internal static List<Coroutine> coroutines = new List<Coroutine>();
-		internal static List<Object> destroyQueue = new List<Object>();
+		internal static List<GameObject> destroyQueue = new List<GameObject>();
 		internal static List<Action> nextFrame = new List<Action>();
 		internal static List<Action> loads = new List<Action>();
 		internal static Dictionary<string, Object> assets = new Dictionary<string, Object>();
@@ -22,9 +22,10 @@ namespace UnityEngine
 		static Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 		const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-		internal static Component Attach(GameObject go, Type type)
+		internal static Component Attach(GameObject go, Type type) { return Attach(go, (Component)Activator.CreateInstance(type, true)); }
+
+		static Component Attach(GameObject go, Component c)
 		{
-			var c = (Component)Activator.CreateInstance(type, true);
 			c.owner = go;
 			go.parts.Add(c);
 			components.Add(c);
@@ -34,10 +35,9 @@ namespace UnityEngine
 		// Runs Awake / OnEnable / OnDisable for every component whose effective state changed.
 		internal static void Sync(GameObject go)
 		{
-			foreach (var c in go.parts.ToList())
-				Sync(c);
-			foreach (var child in go.transform.children.ToList())
-				Sync(child.gameObject);
+			foreach (var g in Walk(go))
+				foreach (var c in g.parts.ToList())
+					Sync(c);
 		}
 
 		internal static void Sync(Component c)
@@ -51,7 +51,7 @@ namespace UnityEngine
 				Send(c, "Awake");
 				active = c.gameObject.activeInHierarchy;
 			}
-			bool want = active && c.Enabled && !c.destroyed;
+			bool want = active && c.Enabled;
 			if (want != c.live)
 			{
 				c.live = want;
@@ -67,7 +67,7 @@ namespace UnityEngine
 			MethodInfo m;
 			if (methods.TryGetValue((type, name), out m))
 				return m;
-			for (var t = type; m == null && t != null && t != typeof(Component); t = t.BaseType)
+			for (var t = type; m == null && t != typeof(Component); t = t.BaseType)
 				m = t.GetMethods(Fields).FirstOrDefault(x => x.Name == name && x.GetParameters().Length <= 1);
 			return methods[(type, name)] = m;
 		}
@@ -79,9 +79,7 @@ namespace UnityEngine
 				return false;
 			try
 			{
-				var routine = m.Invoke(c, m.GetParameters().Length == 0 ? null : new[] { arg }) as IEnumerator;
-				if (routine != null && c is MonoBehaviour)
-					StartCoroutine((MonoBehaviour)c, routine);
+				m.Invoke(c, m.GetParameters().Length == 0 ? null : new[] { arg });
 			}
 			catch (TargetInvocationException e)
 			{
@@ -90,7 +88,7 @@ namespace UnityEngine
 			return true;
 		}
 
-		internal static void SendMessage(GameObject go, string name, object arg, bool hasArg)
+		internal static void SendMessage(GameObject go, string name, object arg)
 		{
 			bool received = false;
 			foreach (var c in go.parts.ToList())
@@ -101,59 +99,44 @@ namespace UnityEngine
 
 		internal static IEnumerable<GameObject> SceneOrder()
 		{
-			return objects.Where(g => g.transform.parentTransform == null && g.InScene).SelectMany(Walk).Where(g => g.activeInHierarchy);
+			return objects.Where(g => g.transform.parentTransform == null).SelectMany(Walk).Where(g => g.activeInHierarchy);
 		}
 
-		static IEnumerable<GameObject> Walk(GameObject go)
+		// The object, then its children's trees; children are listed once the caller has handled their parent.
+		internal static IEnumerable<GameObject> Walk(GameObject go)
 		{
-			return new[] { go }.Concat(go.transform.children.ToList().SelectMany(t => Walk(t.gameObject)));
+			yield return go;
+			foreach (var child in go.transform.children.ToList())
+				foreach (var g in Walk(child.gameObject))
+					yield return g;
 		}
 
 		// ---- Destroy (deferred to the end of the frame)
 
-		internal static void Destroy(Object obj)
+		internal static void Destroy(GameObject go)
 		{
-			if (obj != null && !destroyQueue.Contains(obj))
-				destroyQueue.Add(obj);
+			if (go != null && !destroyQueue.Contains(go))
+				destroyQueue.Add(go);
 		}
 
-		internal static void DestroyNow(Object obj)
+		// Deactivating first runs OnDisable and stops the coroutines of everything below.
+		static void DestroyNow(GameObject go)
 		{
-			if (obj.destroyed)
+			if (go.destroyed)
 				return;
-			var go = obj as GameObject;
-			if (go == null)
-			{
-				var c = obj as Component;
-				if (c == null || c is Transform)
-				{
-					obj.destroyed = c == null;
-					return;
-				}
-				if (c.live)
-				{
-					c.live = false;
-					Send(c, "OnDisable");
-				}
-				foreach (var co in coroutines.Where(co => co.owner == c))
-					co.done = true;
-				if (c.awoken)
-					Send(c, "OnDestroy");
-				c.destroyed = true;
-				c.gameObject.parts.Remove(c);
-				components.Remove(c);
-				return;
-			}
 			go.selfActive = false;
 			Sync(go);
 			foreach (var child in go.transform.children.ToList())
 				DestroyNow(child.gameObject);
 			foreach (var c in go.parts.ToList())
-				if (!(c is Transform))
-					DestroyNow(c);
+			{
+				if (c.awoken)
+					Send(c, "OnDestroy");
+				c.destroyed = true;
+				components.Remove(c);
+			}
 			go.transform.parent = null;
-			go.destroyed = go.transform.destroyed = true;
-			components.Remove(go.transform);
+			go.destroyed = true;
 			objects.Remove(go);
 		}
 
@@ -161,14 +144,13 @@ namespace UnityEngine
 
 		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
-			var co = new Coroutine { owner = owner };
+			var co = new Coroutine { owner = owner, routine = routine };
 			if (!owner.gameObject.activeInHierarchy)
 			{
-				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
+				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.gameObject.name + "' is inactive!");
 				co.done = true;
 				return co;
 			}
-			co.stack.Push(routine);
 			coroutines.Add(co);
 			Step(co);
 			return co;
@@ -176,39 +158,23 @@ namespace UnityEngine
 
 		static void Step(Coroutine co)
 		{
-			while (!co.done)
+			try
 			{
-				var top = co.stack.Peek();
-				bool moved = false;
-				try
-				{
-					moved = top.MoveNext();
-				}
-				catch (Exception e)
-				{
-					Debug.LogException(e);
+				if (!co.routine.MoveNext())
 					co.done = true;
-					return;
-				}
-				if (!moved)
-				{
-					co.stack.Pop();
-					co.done = co.stack.Count == 0;
-					continue;
-				}
-				var nested = top.Current as IEnumerator;
-				if (nested != null)
-				{
-					co.stack.Push(nested);
-					continue;
-				}
-				co.wait = top.Current;
-				co.frame = Time.frameCount;
-				var seconds = co.wait as WaitForSeconds;
-				if (seconds != null)
-					co.until = Time.time + seconds.seconds;
-				return;
 			}
+			catch (Exception e)
+			{
+				Debug.LogException(e);
+				co.done = true;
+			}
+			if (co.done)
+				return;
+			co.wait = co.routine.Current;
+			co.frame = Time.frameCount;
+			var seconds = co.wait as WaitForSeconds;
+			if (seconds != null)
+				co.until = Time.time + seconds.seconds;
 		}
 
 		static bool Ready(Coroutine co)
@@ -225,7 +191,6 @@ namespace UnityEngine
 		internal static void Frame()
 		{
 			Time.frameCount++;
-			Time.time = (float)(Time.frameCount * 0.02);
 			Input.backDown = Input.backPending;
 			Input.backPending = false;
 			var actions = nextFrame;
@@ -269,9 +234,9 @@ namespace UnityEngine
 			coroutines.RemoveAll(co => co.done);
 			while (destroyQueue.Count > 0)
 			{
-				var obj = destroyQueue[0];
+				var go = destroyQueue[0];
 				destroyQueue.RemoveAt(0);
-				DestroyNow(obj);
+				DestroyNow(go);
 			}
 			Input.backDown = false;
 		}
@@ -282,9 +247,7 @@ namespace UnityEngine
 
 		internal static Object Instantiate(Object original)
 		{
-			var go = original as GameObject ?? (original as Component)?.gameObject;
-			if (go == null)
-				return (Object)memberwiseClone.Invoke(original, null);
+			var go = original as GameObject ?? ((Component)original).gameObject;
 			var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 			var root = Clone(go, null, map);
 			root.name = go.name + "(Clone)";
@@ -307,10 +270,7 @@ namespace UnityEngine
 			{
 				var copy = (Component)memberwiseClone.Invoke(c, null);
 				copy.awoken = copy.live = copy.started = false;
-				copy.owner = go;
-				go.parts.Add(copy);
-				components.Add(copy);
-				map[c] = copy;
+				map[c] = Attach(go, copy);
 			}
 			foreach (var child in src.transform.children)
 				Clone(child.gameObject, go.transform, map);
@@ -324,9 +284,7 @@ namespace UnityEngine
 				{
 					var value = f.GetValue(c);
 					object mapped;
-					if (value is Delegate)
-						f.SetValue(c, null);
-					else if (value is Object && map.TryGetValue(value, out mapped))
+					if (value is Object && map.TryGetValue(value, out mapped))
 						f.SetValue(c, mapped);
 					else if (value is Array)
 					{
@@ -335,13 +293,6 @@ namespace UnityEngine
 							if (array.GetValue(i) != null && map.TryGetValue(array.GetValue(i), out mapped))
 								array.SetValue(mapped, i);
 						f.SetValue(c, array);
-					}
-					else if (value is IList && value.GetType().IsGenericType)
-					{
-						var list = (IList)Activator.CreateInstance(value.GetType());
-						foreach (var item in (IList)value)
-							list.Add(item != null && map.TryGetValue(item, out mapped) ? mapped : item);
-						f.SetValue(c, list);
 					}
 				}
 		}
@@ -364,7 +315,7 @@ namespace UnityEngine
 				{
 					types = e.Types.Where(t => t != null).ToArray();
 				}
-				found = types.FirstOrDefault(t => typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract && !t.ContainsGenericParameters
+				found = types.FirstOrDefault(t => typeof(MonoBehaviour).IsAssignableFrom(t)
 					&& t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
 						.Any(f => f.IsLiteral && f.FieldType == typeof(string) && (string)f.GetRawConstantValue() == name));
 				if (found != null)
@@ -387,24 +338,13 @@ namespace UnityEngine
 		internal static GameObject LoadPrefab(string path)
 		{
 			var name = path.Substring(path.LastIndexOf('/') + 1);
-			var type = SceneType(name);
-			return type == null ? null : Build(type, name, true).gameObject;
+			return Build(SceneType(name), name, true).gameObject;
 		}
 
 		// A new root holding a wired component of the type; messages run unless it is a template.
 		internal static Component Build(Type type, string name, bool template, Action<Component> setup = null)
 		{
-			var go = new GameObject(name) { synthesized = true, template = template };
-			var c = Attach(go, type);
-			Wire(c, new List<Component>());
-			setup?.Invoke(c);
-			Sync(go);
-			return c;
-		}
-
-		internal static bool Addable(Type t)
-		{
-			return typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && t != typeof(Transform);
+			return new GameObject(name) { synthesized = true, template = template }.Add(type, setup);
 		}
 
 		internal static void Wire(Component c, List<Component> path)
@@ -415,7 +355,7 @@ namespace UnityEngine
 				types.Insert(0, t);
 			foreach (var f in types.SelectMany(t => t.GetFields(Fields)))
 			{
-				if (!f.IsPublic || f.IsInitOnly || f.IsNotSerialized)
+				if (!f.IsPublic)
 					continue;
 				var ft = f.FieldType;
 				if (ft.IsArray && Wirable(ft.GetElementType()))
@@ -434,17 +374,13 @@ namespace UnityEngine
 
 		static bool Wirable(Type t)
 		{
-			return t == typeof(GameObject) || t == typeof(Transform) || Addable(t) || t == typeof(Sprite) || t == typeof(AudioClip) || t == typeof(Texture2D);
+			return t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t) || t == typeof(AudioClip);
 		}
 
 		static object Make(Component owner, Type type, string name, List<Component> path)
 		{
-			if (type == typeof(Sprite))
-				return new Sprite { name = name };
 			if (type == typeof(AudioClip))
 				return new AudioClip { name = name };
-			if (type == typeof(Texture2D))
-				return new Texture2D(1, 1) { name = name };
 			if (type == typeof(GameObject) && (name == "ScreenHolder" || name == "RootElement"))
 				return Root(owner.gameObject);
 			var onPath = path.FirstOrDefault(p => p.GetType() == type);
@@ -491,7 +427,6 @@ namespace UnityEngine
 			loads.Clear();
 			assets.Clear();
 			Time.frameCount = 0;
-			Time.time = 0;
 			Input.backDown = Input.backPending = false;
 			Random.rng = new System.Random(1);
 		}

@@ -13,22 +13,13 @@ namespace UnityEngine
 		public Transform transform { get; private set; }
 		public bool activeSelf { get { return selfActive; } }
 
-		public bool activeInHierarchy
+		internal bool activeInHierarchy
 		{
 			get
 			{
 				var p = transform.parentTransform;
 				return !destroyed && selfActive && (p == null ? !template : p.gameObject.activeInHierarchy);
 			}
-		}
-
-		internal bool InScene
-		{
-			get { var p = transform.parentTransform; return p == null ? !template : p.gameObject.InScene; }
-		}
-
-		public GameObject() : this("New Game Object")
-		{
 		}
 
 		public GameObject(string name)
@@ -46,46 +37,31 @@ namespace UnityEngine
 			Engine.Sync(this);
 		}
 
-		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+		public T AddComponent<T>() where T : Component { return (T)Add(typeof(T)); }
 
-		public Component AddComponent(Type type) { return Add(type, false); }
-
-		// A synthesized object stands in for what the scene would have held, so a missing part is added, wired.
-		internal Component Add(Type type, bool wire)
+		// A synthesized object stands in for what the scene would have held, so a part added to it is wired;
+		// setup runs before Awake/OnEnable.
+		internal Component Add(Type type, Action<Component> setup = null)
 		{
 			int before = transform.children.Count;
 			var c = Engine.Attach(this, type);
-			if (wire)
+			if (synthesized)
 				Engine.Wire(c, new List<Component>());
+			setup?.Invoke(c);
 			Engine.Sync(c);
 			foreach (var child in transform.children.Skip(before).ToList())
 				Engine.Sync(child.gameObject);
 			return c;
 		}
 
-		public T GetComponent<T>()
-		{
-			var found = parts.OfType<T>().FirstOrDefault();
-			return found != null || !synthesized || !Engine.Addable(typeof(T)) ? found : (T)(object)Add(typeof(T), true);
-		}
+		public T GetComponent<T>() { return FoundOrAdded(parts.OfType<T>().FirstOrDefault()); }
 
-		public T GetComponentInChildren<T>()
-		{
-			var found = Find<T>(this);
-			return found != null || !synthesized || !Engine.Addable(typeof(T)) ? found : (T)(object)Add(typeof(T), true);
-		}
+		internal T GetComponentInChildren<T>() { return FoundOrAdded(Engine.Walk(this).SelectMany(g => g.parts.OfType<T>()).FirstOrDefault()); }
 
-		static T Find<T>(GameObject go)
-		{
-			var found = go.parts.OfType<T>().FirstOrDefault();
-			foreach (var child in go.transform.children)
-				if (found == null)
-					found = Find<T>(child.gameObject);
-			return found;
-		}
+		T FoundOrAdded<T>(T found) { return found != null || !synthesized ? found : (T)(object)Add(typeof(T)); }
 
-		public void SendMessage(string methodName) { Engine.SendMessage(this, methodName, null, false); }
-		public void SendMessage(string methodName, object value) { Engine.SendMessage(this, methodName, value, true); }
+		public void SendMessage(string methodName) { Engine.SendMessage(this, methodName, null); }
+		public void SendMessage(string methodName, object value) { Engine.SendMessage(this, methodName, value); }
 
 		public static GameObject Find(string name) { return Engine.SceneOrder().FirstOrDefault(g => g.name == name); }
 	}

@@ -5,10 +5,9 @@ namespace UnityEngine
 {
 	public class Object
 	{
-		private string objectName;
 		internal bool destroyed;
 
-		public virtual string name { get { return objectName; } set { objectName = value; } }
+		public string name { get; set; }
 
 		static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
 
@@ -23,17 +22,15 @@ namespace UnityEngine
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
 		public override bool Equals(object other) { return ReferenceEquals(this, other); }
 		public override int GetHashCode() { return base.GetHashCode(); }
-		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
-		public static void Destroy(Object obj) { Engine.Destroy(obj); }
+		public static void Destroy(GameObject obj) { Engine.Destroy(obj); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Instantiate(original); }
-		public static Object Instantiate(Object original) { return Engine.Instantiate(original); }
 
 		public static T FindObjectOfType<T>() { return FindObjectsOfType<T>().FirstOrDefault(); }
 
 		public static T[] FindObjectsOfType<T>()
 		{
-			return Engine.components.Where(c => !c.destroyed && c is T && c.gameObject.activeInHierarchy).Cast<T>().ToArray();
+			return Engine.components.Where(c => c is T && c.gameObject.activeInHierarchy).Cast<T>().ToArray();
 		}
 	}
 }

@@ -5,6 +5,6 @@ namespace UnityEngine
 	{
 		internal static System.Random rng = new System.Random(1);
 
-		public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }
+		public static int Range(int min, int max) { return rng.Next(min, max); }
 	}
 }

@@ -1,4 +1,4 @@
-// Part of the Unity engine stand-in: assets; a prefab is a template built from the script named by the path's last part, other assets are blank placeholders.
+// Part of the Unity engine stand-in: assets; a prefab is a template built from the script named by the path's last part, a sprite is a blank placeholder.
 namespace UnityEngine
 {
 	public static class Resources
@@ -11,18 +11,10 @@ namespace UnityEngine
 			return asset;
 		}
 
-		public static T Load<T>(string path) where T : Object
-		{
-			Object asset;
-			var key = typeof(T).Name + ":" + path;
-			if (typeof(T) != typeof(Sprite) && typeof(T) != typeof(AudioClip) && typeof(T) != typeof(Texture2D))
-				return Load(path) as T;
-			if (!Engine.assets.TryGetValue(key, out asset))
-				asset = Engine.assets[key] = typeof(T) == typeof(Texture2D) ? new Texture2D(1, 1) : (Object)System.Activator.CreateInstance(typeof(T));
-			asset.name = path;
-			return (T)asset;
-		}
+		public static T Load<T>(string path) where T : Object, new() { return new T { name = path }; }
 
-		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true }; }
+		public static void UnloadUnusedAssets()
+		{
+		}
 	}
 }

@@ -4,7 +4,7 @@ namespace UnityEngine
 	public static class Time
 	{
 		public static float deltaTime { get { return 0.02f; } }
-		public static float time { get; internal set; }
 		internal static int frameCount;
+		internal static float time { get { return (float)(frameCount * 0.02); } }
 	}
 }

@@ -13,6 +13,5 @@ namespace UnityEngine
 
 		public static Vector2 operator *(float d, Vector2 a) { return new Vector2(a.x * d, a.y * d); }
 		public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0); }
-		public override string ToString() { return string.Format("({0:F2}, {1:F2})", x, y); }
 	}
 }

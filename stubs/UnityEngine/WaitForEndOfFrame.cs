@@ -1,7 +1,7 @@
 // Part of the Unity engine stand-in: a coroutine wait until the end of the frame.
 namespace UnityEngine
 {
-	public sealed class WaitForEndOfFrame : YieldInstruction
+	public sealed class WaitForEndOfFrame
 	{
 	}
 }

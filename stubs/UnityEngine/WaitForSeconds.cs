@@ -1,7 +1,7 @@
 // Part of the Unity engine stand-in: a coroutine wait of some seconds of game time.
 namespace UnityEngine
 {
-	public sealed class WaitForSeconds : YieldInstruction
+	public sealed class WaitForSeconds
 	{
 		internal float seconds;
 

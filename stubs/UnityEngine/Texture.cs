@@ -1,7 +1,0 @@
-// Part of the Unity engine stand-in: base of the texture placeholders.
-namespace UnityEngine
-{
-	public class Texture : Object
-	{
-	}
-}
