@@ -49,13 +49,13 @@ public static class FacebookInviteHelper
 			if (SettingsData.GetDefaultInt("invite_gives_reward", 0) == 1) 
 			{
                 Singleton<PengiClient>.Instance.GetInviteUrl(UserData.DeviceID, SettingsData.GetDefaultInt("gems_for_invite", 8),
-                    (success, json) => { OnInviteUrlReady(success, json); if (onComplete != null) onComplete(); });
+                    (success, json) => { OnInviteUrlReady(success, json); onComplete(); });
 			}
 			else
 			{
                 Singleton<AnalyticsManager>.Instance.Track("invite_facebook", trackingDictionary);
 				SendFacebookMessage(inviteMessage, inviteTitle, inviteDescription, inviteUrl);
-				if (onComplete != null) onComplete();
+				onComplete();
 			}
         } 
         else
