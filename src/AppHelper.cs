@@ -7,7 +7,16 @@ using System.Collections.Generic;
 /// </summary>
 public class AppHelper : MonoBehaviour
 {
-	public static event Action OnBackPressed;
+	static List<Action> backListeners = new List<Action>();
+
+	/// <summary>
+	/// Back reaches only the listener that subscribed last, i.e. the popup opened last.
+	/// </summary>
+	public static event Action OnBackPressed
+	{
+		add { backListeners.Add(value); }
+		remove { backListeners.Remove(value); }
+	}
 
 	static List<Action> waitingForNetwork = new List<Action>();
 
@@ -34,9 +43,9 @@ public class AppHelper : MonoBehaviour
 
 	void Update()
 	{
-		if (Input.GetKeyDown(KeyCode.Escape) && OnBackPressed != null)
+		if (Input.GetKeyDown(KeyCode.Escape) && backListeners.Count > 0)
 		{
-			OnBackPressed();
+			backListeners[backListeners.Count - 1]();
 		}
 
 		if (waitingForNetwork.Count > 0 && IsNetworkReachable)

@@ -83,7 +83,11 @@ public class BombAboutToExplodeController : MonoBehaviour
 	IEnumerator GiveUpInternal()
 	{
 		yield return StartCoroutine(CloseInternal());
-		UIManager.PopScreen();
+		// Give up stays live during the exit animation, so a second give-up must not pop again.
+		if (UIManager.TopScreen == ScreenID)
+		{
+			UIManager.PopScreen();
+		}
 		GameObject.Destroy(this.gameObject);
 	}
 

@@ -774,8 +774,9 @@ public class InboxPopup : MonoBehaviour
 	
 	private void DoInviteFriends(List<string> friendsInviteIds, Action<bool> onComplete)
 	{
-		// With nobody to invite, onComplete is called at once with true and no network call is
-		// made.
+		// Friends invited already (by the send this follows) are dropped. With nobody left to
+		// invite, onComplete is called at once with true and no network call is made.
+		friendsInviteIds.RemoveAll(id => !FriendsDataHelper.Instance.GetFriend(id).CanInvite);
 		if (friendsInviteIds.Count == 0)
 		{
 			onComplete(true);

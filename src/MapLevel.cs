@@ -28,6 +28,27 @@ public class MapLevel : MonoBehaviour
 		Friends.UpdateFriendImages();
 	}
 
+	void OnEnable()
+	{
+		ScoresDataHelper.OnScoresUpdate += HandleOnScoresUpdate;
+	}
+
+	void OnDisable()
+	{
+		ScoresDataHelper.OnScoresUpdate -= HandleOnScoresUpdate;
+	}
+
+	/// <summary>
+	/// Scores that arrive later (a sign-in from the map) refill the level as Start does.
+	/// </summary>
+	void HandleOnScoresUpdate(bool isSuccess)
+	{
+		if (isSuccess)
+		{
+			Start();
+		}
+	}
+
 	/// <summary>
 	/// Moves the player's avatar to the given level, from whichever level holds it.
 	/// </summary>

@@ -15,9 +15,8 @@ public static class WhatsappInviteHelper
 		trackingDictionary.Add("source", source);
 		string inviteUrl = SettingsData.GetDefault("invite_url_whatsapp", DefaultUrl);
 		string inviteMessage = string.Format("{0} {1}", SettingsData.GetDefault("invite_message_whatsapp", "Click here to play:"), inviteUrl);
-		// The message goes into the URI unescaped; the whole URI is escaped once on the next line.
-		string uri = string.Format(WHATSAPP_URL_FORMAT, inviteMessage);
-		string escapedURL = System.Uri.EscapeUriString(uri);
+		// The message is escaped as one query value, so '#', '&' and '?' in it stay part of the text.
+		string escapedURL = string.Format(WHATSAPP_URL_FORMAT, System.Uri.EscapeDataString(inviteMessage));
 		// CanOpenURL decides between opening WhatsApp and the not-installed notice, and each
 		// branch records its own analytics event.
 		if (PlatformHelper.CanOpenURL(escapedURL)) {

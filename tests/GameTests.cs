@@ -76,6 +76,7 @@ public class GameTests : GameTest
 	public void BombWithTooFewGemsOpensStoreThenGiveUpOrBackCloses()
 	{
 		SetGems(10);
+		UIManager.PushScreen("LevelScreen");
 		FallingTimeBomb falling = Driver.Spawn<FallingTimeBomb>();
 		ShowBomb(true);
 		Assert.True(Active("FallingBombBannerGraphic"));
@@ -87,19 +88,27 @@ public class GameTests : GameTest
 		Click("GiveUp");
 		Assert.True(Logged("Animator BombAboutToExplode trigger Exit"));
 		Assert.True(Active("BombAboutToExplode"));
+		// Give Up stays live during the exit animation; a second one pops no other screen.
+		Click("GiveUp");
 		Seconds(1.2f);
 		Assert.False(Active("BombAboutToExplode"));
 		Assert.Equal("Game resumed", Logs.Last(l => l.StartsWith("Game ")));
 		Assert.Equal(5, falling.Turns);
 		Assert.Equal(10, SavedGems);
-		// The closed prompt is no longer the top screen, so a later screen sees the map as its source.
-		Assert.Equal("", UIManager.TopScreen);
+		// The closed prompt is no longer the top screen, so a later screen sees the one below.
+		Assert.Equal("LevelScreen", UIManager.TopScreen);
 
+		// One back closes only the popup opened last: the store, then the prompt.
 		ShowBomb(false);
+		Click("BuyExtra");
+		Back();
+		Seconds(1.2f);
+		Assert.False(Active("InAppsGems"));
+		Assert.Equal("BombAboutToExplode", UIManager.TopScreen);
 		Back();
 		Seconds(1.2f);
 		Assert.False(Active("BombAboutToExplode"));
-		Assert.Equal("", UIManager.TopScreen);
+		Assert.Equal("LevelScreen", UIManager.TopScreen);
 		NoExceptions();
 	}
 
@@ -406,9 +415,14 @@ public class GameTests : GameTest
 		Assert.True(Active("LoginSprite"));
 		Assert.False(Active("baseSprite"));
 		Assert.True(Active("GemCount"));
+		MapLevel[] map = new[] { 2, 3 }.Select(l => Driver.Spawn<MapLevel>(null, m => m.Level = l)).ToArray();
+		Singleton<GameManager>.Instance.CurrentLevel = 2;
 		Click("MapInboxController");
 		Frames(5);
 		Assert.True(SocialManager.IsLoggedIn);
+		// Signing in from the map refills its levels with the friends and the player's picture.
+		Assert.Equal(new[] { "Vb01dana+Q==" }, Avatars(map[0]));
+		Assert.Equal(new[] { "Vb02omer+A==", "Vb03maya+B==", "Vb04yoni+C==" }, Avatars(map[1]));
 		Assert.False(Active("GemCount"));
 		Assert.False(Active("LoginSprite"));
 		Assert.True(Active("baseSprite"));

@@ -278,9 +278,12 @@ public class LoginInviteTests : GameTest, IDisposable
 	[Fact]
 	public void Job30_WhatsAppInviteOrNotInstalled()
 	{
+		// The message is one query value: '#', '&' and '?' in it stay part of the text.
+		Setting("invite_message_whatsapp", "Beat #1 score:");
+		Setting("invite_url_whatsapp", "http://x.com/i?ref=7&ch=wa");
 		Driver.SetAndroidAnswer("canOpenURL", true);
 		WhatsappInviteHelper.InviteByWhatsApp("map");
-		Assert.Contains("OpenURL whatsapp://send?text=Click%20here%20to%20play:%20" + Url, Logs);
+		Assert.Contains("OpenURL whatsapp://send?text=Beat%20%231%20score%3A%20http%3A%2F%2Fx.com%2Fi%3Fref%3D7%26ch%3Dwa", Logs);
 
 		Driver.SetAndroidAnswer("canOpenURL", false);
 		Logs.Clear();

@@ -99,8 +99,8 @@ public class RequestTests : GameTest
 			Assert.Single(Server("askfor", "Live", id));
 		}
 		Assert.Contains(Logs, l => l.StartsWith("Analytics viber_send_life source=test amount=3"));
-		foreach (string id in Others)
-			Assert.Contains("Viber invite " + id + ": Come play with me!", Logs);
+		// The follow-up ask finds the others invited already and does not invite them again.
+		AssertInvited(Others);
 		// Everyone was served within the interval, so the refreshed list is empty.
 		Assert.Equal(0, Rows());
 		NoExceptions();
