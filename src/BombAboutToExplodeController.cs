@@ -114,10 +114,11 @@ public class BombAboutToExplodeController : MonoBehaviour
 		// and this prompt stays up.
 		if (buyTurnsCost <= Singleton<UserData>.Instance.Gems)
 		{
-			// Both buttons stay disabled for the whole transfer animation, which blocks a second
-			// purchase or a give-up mid-transfer.
+			// Both buttons stay disabled, and back goes unheard, for the whole transfer animation,
+			// which blocks a second purchase or a give-up mid-transfer.
 			BuyExtra.Enabled = false;
 			GiveUp.Enabled = false;
+			AppHelper.OnBackPressed -= HandleOnBackPressed;
 			
 			Singleton<GameManager>.Instance.PlayFx(PurchaseSound);
 			

@@ -13,6 +13,8 @@ public static class EmailInviteHelper {
 
         trackingDictionary.Add("source", source);
 
+        Singleton<AnalyticsManager>.Instance.Track("invite_email", trackingDictionary);
+
         string inviteTitle = SettingsData.GetDefault("invite_title_email", "Come play Wonderball Heroes");
 
         string inviteUrl = SettingsData.GetDefault("invite_url_email", DefaultUrl);

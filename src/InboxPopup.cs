@@ -710,9 +710,12 @@ public class InboxPopup : MonoBehaviour
 		SocialRequestsManager.Instance.SendSendRequest(CurrentScreenSource, RequestObject.Live, SocialManager.OutboxGiveLifeText, sendRequestsIds.ToArray(), 
 			isSuccess =>
 			{
-				foreach (var id in sendRequestsIds)
+				if (isSuccess)
 				{
-					FriendsDataHelper.Instance.GetFriend(id).SentLife();
+					foreach (var id in sendRequestsIds)
+					{
+						FriendsDataHelper.Instance.GetFriend(id).SentLife();
+					}
 				}
 			
 				// The invite call starts from inside the send callback, so the two network calls
@@ -753,9 +756,12 @@ public class InboxPopup : MonoBehaviour
 		SocialRequestsManager.Instance.SendAskForRequest(CurrentScreenSource, RequestObject.Live, outboxAskLifeText, askIds.ToArray(), 
 			isSuccess =>
 			{
-				foreach (var id in askIds)
+				if (isSuccess)
 				{
-					FriendsDataHelper.Instance.GetFriend(id).RequestedLife();
+					foreach (var id in askIds)
+					{
+						FriendsDataHelper.Instance.GetFriend(id).RequestedLife();
+					}
 				}
 			
 				DoInviteFriends(friendsToInvite, success =>

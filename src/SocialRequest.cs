@@ -175,7 +175,7 @@ public class SocialRequest  {
 				return false;
 
 			var resData = JsonConvert.DeserializeObject<FBResultData>(result.Text);
-			if (string.IsNullOrEmpty(resData.error) && string.IsNullOrEmpty(resData.error_code))
+			if (resData != null && string.IsNullOrEmpty(resData.error) && string.IsNullOrEmpty(resData.error_code))
 				return !resData.cancelled;
 		}
 		return false;		

@@ -86,9 +86,9 @@ public class SocialRequestsManager : Singleton<SocialRequestsManager>
             toReturn.data = data;
 
             toReturn.@object = new RequestDataObject();
-            // Only an exact enum name maps to an object id; otherwise id stays null and
-            // GetRequestObject later falls back to Live.
-            if (Enum.IsDefined(typeof(RequestObject), obj))
+            // Only an exact enum name maps to an object id; otherwise, or with no object, id stays
+            // null and GetRequestObject later falls back to Live.
+            if (obj != null && Enum.IsDefined(typeof(RequestObject), obj))
             {
                 toReturn.@object.id = Singleton<SocialRequestsManager>.Instance.GetRequestObjectId((RequestObject)Enum.Parse(typeof(RequestObject), obj));
             }
@@ -140,7 +140,8 @@ public class SocialRequestsManager : Singleton<SocialRequestsManager>
 		// analytics are sent.
 		if (toIDs.Length == 0)
 		{
-            facebookDelegate(true);
+            if (facebookDelegate != null)
+                facebookDelegate(true);
 			return true;
 		}
 		
@@ -165,7 +166,8 @@ public class SocialRequestsManager : Singleton<SocialRequestsManager>
 	{
 		if (toIDs.Length == 0)
 		{
-            facebookDelegate(true);
+            if (facebookDelegate != null)
+                facebookDelegate(true);
 			return true;
 		}
 		
@@ -617,7 +619,7 @@ public class SocialRequestsManager : Singleton<SocialRequestsManager>
                     // search for multiple rewards from single user
                     foreach (SocialRequest r in receivedSocialRewards)
                     {
-                        if (request.Sender.FacebookId == r.Sender.FacebookId)
+                        if (request.Sender != null && r.Sender != null && request.Sender.FacebookId == r.Sender.FacebookId)
                         {
                             foundSameSender = true;
                             break;

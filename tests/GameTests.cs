@@ -58,6 +58,9 @@ public class GameTests : GameTest
 		Click("BuyExtra");
 		Click("BuyExtra");
 		Click("GiveUp");
+		// Back gives up no more than the button does mid-transfer.
+		Back();
+		Assert.False(Logged("trigger Exit"));
 		Seconds(2);
 		Assert.Equal(10, bomb.TurnsLeft);
 		Assert.Equal("10", bomb.TurnsText.text);

@@ -220,13 +220,15 @@ public class RequestTests : GameTest
 		AddRequest("13", Maya, "WorldUnlock", "send", "World 2");
 		AddRequest("14", Maya, "WorldUnlock", "send", "World 2");
 		AddRequest("15", Yoni, "WorldUnlock", "send", "World 2");
+		AddRequest("16", Omer, null, "send");
 		SignIn();
 		Frames(3);
 		// No action type: deleted on the server and skipped.
 		Assert.DoesNotContain(Server(), r => (string)r["msg_id"] == "10");
 		Assert.DoesNotContain(Manager.Requests, r => r.Id == "10");
-		// An unknown object is logged and taken as a life.
+		// An unknown or missing object is logged and taken as a life.
 		Assert.Equal(RequestObject.Live, Manager.Requests.Single(r => r.Id == "11").SentObject);
+		Assert.Equal(RequestObject.Live, Manager.Requests.Single(r => r.Id == "16").SentObject);
 		Assert.Contains("Error: Request Object ID not found!", Logs);
 		// Sender ids are decoded; an unknown sender joins the friends as a player.
 		Assert.Same(FriendsDataHelper.Instance.GetFriend(Omer), Manager.Requests.Single(r => r.Id == "11").Sender);
@@ -235,10 +237,10 @@ public class RequestTests : GameTest
 		// World unlock gifts: one per sender, and hidden from the inbox.
 		Assert.Equal(new[] { "13", "15" }, Manager.GetReceivedWorldUnlocks("World 2").Select(r => r.Id));
 		Assert.Equal(3, Manager.GetReceivedWorldUnlocks("World 2", false).Length);
-		Assert.Equal(2, Manager.GetPendingInboxRequetsAmount());
-		Assert.Equal(2, UserData.GetValueInt("inbox_items", -1));
+		Assert.Equal(3, Manager.GetPendingInboxRequetsAmount());
+		Assert.Equal(3, UserData.GetValueInt("inbox_items", -1));
 		Open(W.Inbox);
-		Assert.Equal(2, Rows());
+		Assert.Equal(3, Rows());
 		Assert.Contains("Send a Gift to Zed!", Tree());
 		NoExceptions();
 	}
@@ -279,6 +281,20 @@ public class RequestTests : GameTest
 	{
 		Setting("auto_request_life_on_send", "false");
 		SignIn();
+		// A send or ask to the players (the others unticked) that fails on the way sets no flag:
+		// the refreshed list still holds them for a retry.
+		foreach (W type in new[] { W.SendLives, W.RequestLives })
+		{
+			Open(type);
+			for (int i = 3; i < 6; i++)
+				Click("ItemButton", i);
+			Driver.Click("DoneButton", -1);
+			Driver.SetNetwork(false);
+			Frames(3);
+			Driver.SetNetwork(true);
+			Assert.Equal(6, Rows());
+			Click("CloseButton");
+		}
 		Open(W.SendLives);
 		Done();
 		Assert.Equal(0, Rows());
