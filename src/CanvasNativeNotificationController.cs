@@ -79,13 +79,13 @@ public class CanvasNativeNotificationController : MonoBehaviour
 	{
 		// Copied first because Close clears the static. The callback may also open another dialog
 		// that sets a new one.
-		NativeNotification.DialogResult localehandler = _completeClbk;
+		NativeNotification.DialogResult handler = _completeClbk;
 		
 		Close();
 
-		if (localehandler != null)
+		if (handler != null)
 		{
-			localehandler(true);
+			handler(true);
 		}
 	}
 
@@ -97,13 +97,13 @@ public class CanvasNativeNotificationController : MonoBehaviour
 	
 	void HandleOnCloseClicked(GameObject gameObject)
 	{
-		NativeNotification.DialogResult localehandler = _completeClbk;
+		NativeNotification.DialogResult handler = _completeClbk;
 		
 		Close ();
 
-		if (localehandler != null)
+		if (handler != null)
 		{
-			localehandler (false);
+			handler (false);
 		}
 	}
 

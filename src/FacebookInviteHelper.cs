@@ -42,9 +42,9 @@ public static class FacebookInviteHelper
 		string inviteMessage = SettingsData.GetDefault("invite_message_facebook", "Click here to play:");
 		string inviteDescription = SettingsData.GetDefault("invite_description_facebook", "Click here to play:");
 
-        bool isMessinagerAppReady = CanSendFacebookMessage(inviteMessage, inviteTitle, inviteDescription, inviteUrl);
+        bool isMessengerAppReady = CanSendFacebookMessage(inviteMessage, inviteTitle, inviteDescription, inviteUrl);
         
-        if (isMessinagerAppReady)
+        if (isMessengerAppReady)
         {
 			if (SettingsData.GetDefaultInt("invite_gives_reward", 0) == 1) 
 			{

@@ -248,60 +248,60 @@ public class HighScoreView : MonoBehaviour
     {
         friendName = friendName.Split(' ')[0];
         
-        HighScoreFriend friendNumber = Instantiate(HighScoreFriendPrefab) as HighScoreFriend;
-        friendNumber.FriendName = friendName;
-        friendNumber.FriendScore = friendScore;
+        HighScoreFriend friendRow = Instantiate(HighScoreFriendPrefab) as HighScoreFriend;
+        friendRow.FriendName = friendName;
+        friendRow.FriendScore = friendScore;
         if (friendScore == "0")
         {
-            friendNumber.FriendRank = string.Empty;
+            friendRow.FriendRank = string.Empty;
         }
         else
         {
             // The rank is the row's 1-based position, taken before this row is added to
             // friendsList. A score of "0" gets no rank but still takes a position, so later rows
             // keep counting.
-            friendNumber.FriendRank = string.Empty + (friendsList.Count + 1);
+            friendRow.FriendRank = string.Empty + (friendsList.Count + 1);
         }
 
-        friendNumber.FacebookId = fbId;
+        friendRow.FacebookId = fbId;
 
         if (!string.IsNullOrEmpty(fbId))
         {
             // The image loads asynchronously. SetFriendImage receives this row as its clone
             // argument.
-            Singleton<SocialManager>.Instance.GetImage(fbId, SetFriendImage, friendNumber, 65, 60);
+            Singleton<SocialManager>.Instance.GetImage(fbId, SetFriendImage, friendRow, 65, 60);
         }
         
-        friendNumber.transform.parent = FriendsTransform;
+        friendRow.transform.parent = FriendsTransform;
         // Each row sits one FriendObjectHeight below the previous one. The first row is at y 0.
-        friendNumber.transform.localPosition = new Vector3(0, -1 * friendsList.Count * FriendObjectHeight, 0);
-        friendNumber.transform.localScale = Vector3.one;
-        if (friendNumber.SendLifeButton)
+        friendRow.transform.localPosition = new Vector3(0, -1 * friendsList.Count * FriendObjectHeight, 0);
+        friendRow.transform.localScale = Vector3.one;
+        if (friendRow.SendLifeButton)
         {
             if (hasLifeButton)
             {
-                friendNumber.SendLifeButton.gameObject.SetActive(true);
+                friendRow.SendLifeButton.gameObject.SetActive(true);
             }
             else
             {
-                friendNumber.SendLifeButton.gameObject.SetActive(false);
+                friendRow.SendLifeButton.gameObject.SetActive(false);
             }
         }
         
-        friendNumber.topPosition = topLocator;
-        friendNumber.bottomPosition = bottomLocator;
-        friendNumber.heartBehaviour = heartBehaviour;
+        friendRow.topPosition = topLocator;
+        friendRow.bottomPosition = bottomLocator;
+        friendRow.heartBehaviour = heartBehaviour;
         
-        friendsList.Add(friendNumber);
+        friendsList.Add(friendRow);
         
         CalculateContentLength();
     }
 
     public void ClearHighScores()
     {
-        foreach (HighScoreFriend friendNumber in friendsList)
+        foreach (HighScoreFriend friendRow in friendsList)
         {
-            Destroy(friendNumber.gameObject);
+            Destroy(friendRow.gameObject);
         }
         
         friendsList.Clear();

@@ -333,51 +333,51 @@ public class InboxPopup : MonoBehaviour
 				 || Type == MessageWindowType.RequestWorldUnlock
 				 || Type == MessageWindowType.RequestBalls)
 			{
-				InboxOutboxItem newLife = null;
+				InboxOutboxItem newMessage = null;
 				if (Type == MessageWindowType.InviteFriends)
 				{
-					newLife = Instantiate(ItemPrefabInvite) as InboxOutboxItem;
+					newMessage = Instantiate(ItemPrefabInvite) as InboxOutboxItem;
 				}
 				else if (Type == MessageWindowType.RequestWorldUnlock)
 				{
-					newLife = Instantiate(ItemPrefabWorldUnlock) as InboxOutboxItem;
+					newMessage = Instantiate(ItemPrefabWorldUnlock) as InboxOutboxItem;
 				}
 				else if (Type == MessageWindowType.RequestBalls)
 				{
-					newLife = Instantiate(ItemPrefabBalls) as InboxOutboxItem;
+					newMessage = Instantiate(ItemPrefabBalls) as InboxOutboxItem;
 				}
 				else
 				{
-					newLife = Instantiate(ItemPrefabLife) as InboxOutboxItem;
+					newMessage = Instantiate(ItemPrefabLife) as InboxOutboxItem;
 				}
-				newLife.FriendId = user.FacebookId;
+				newMessage.FriendId = user.FacebookId;
 				
 				if (Type == MessageWindowType.InviteFriends)
 				{
 					string name = user.Name.Split(' ')[0];
-					newLife.FriendName = string.Format(inviteFriendText, name);
+					newMessage.FriendName = string.Format(inviteFriendText, name);
 				}
 				else if (Type == MessageWindowType.RequestWorldUnlock)
 				{
 					string name = user.Name.Split(' ')[0];
-					newLife.FriendName = string.Format(outboxAskWorldUnlockText, name, GameManager.Instance.GetCurrentLockedWorldPublicName());
+					newMessage.FriendName = string.Format(outboxAskWorldUnlockText, name, GameManager.Instance.GetCurrentLockedWorldPublicName());
 				}
 				else if (Type == MessageWindowType.RequestBalls)
 				{
 					string name = user.Name.Split(' ')[0];
-					newLife.FriendName = string.Format(requestBallsText, name);
+					newMessage.FriendName = string.Format(requestBallsText, name);
 				}
 				else
 				{
-					newLife.FriendName = user.Name;
+					newMessage.FriendName = user.Name;
 				}
 			
-				newLife.WindowGameObject = gameObject;
-				newLife.transform.parent = ListTransform;
-				user.GetProfilePictureTexture(UpdateFriendImageHandler, newLife, 65, 60);
+				newMessage.WindowGameObject = gameObject;
+				newMessage.transform.parent = ListTransform;
+				user.GetProfilePictureTexture(UpdateFriendImageHandler, newMessage, 65, 60);
 
-				newLife.transform.localPosition = new Vector3(0, -1 * MessagesList.Count * ItemHeight, 0);
-				newLife.transform.localScale = Vector3.one;
+				newMessage.transform.localPosition = new Vector3(0, -1 * MessagesList.Count * ItemHeight, 0);
+				newMessage.transform.localScale = Vector3.one;
 					
 				bool isSelected = false;
 				switch (defaultSelection)
@@ -389,7 +389,7 @@ public class InboxPopup : MonoBehaviour
 					case SocialDialogSelectionDefault.PlayerFriends:
 						// Under PlayerFriends, only friends who are not invitable start selected,
 						// so the invite rows that fill the list start unticked.
-						isSelected = !FriendsDataHelper.Instance.GetFriend(newLife.FriendId).IsInvitableFriend;
+						isSelected = !FriendsDataHelper.Instance.GetFriend(newMessage.FriendId).IsInvitableFriend;
 						break;
 						
 					case SocialDialogSelectionDefault.All:
@@ -397,8 +397,8 @@ public class InboxPopup : MonoBehaviour
 						break;
 				}
 
-				newLife.Selected = isSelected;
-				MessagesList.Add(newLife);
+				newMessage.Selected = isSelected;
+				MessagesList.Add(newMessage);
 			}
 		}
 	}
@@ -618,7 +618,7 @@ public class InboxPopup : MonoBehaviour
 		SocialRequestsManager.Instance.InviteFriends(CurrentScreenSource, inviteFriendMessageText, sendRequestsIds.ToArray(), DoRefresh);
 	}
 	
-	private Action<bool> CreateLmbdaAccept(InboxOutboxItem item, Action<bool> prevAction)
+	private Action<bool> CreateLambdaAccept(InboxOutboxItem item, Action<bool> prevAction)
 	{
 		return isSuccess => item.Request.Accept("inbox", prevAction);
 	}

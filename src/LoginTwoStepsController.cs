@@ -29,9 +29,9 @@ public class LoginTwoStepsController
         );
 
         string okText = "Viber Connect";
-        string ko = "Guest";
+        string koText = "Guest";
 
-        NativeNotification.ShowWithResult("GUEST LOGIN", firstNotificationBody, okText, ko, (ok) =>
+        NativeNotification.ShowWithResult("GUEST LOGIN", firstNotificationBody, okText, koText, (ok) =>
         {
             // The dialog's ok result maps to the "Guest" label passed as the fourth argument, so
             // this branch is the guest choice.
@@ -72,9 +72,9 @@ public class LoginTwoStepsController
         );
 
         string okText = "Cancel";
-        string ko = "Yes";
+        string koText = "Yes";
 
-        NativeNotification.ShowWithResult("GUEST LOGIN", secondNotificationBody, okText, ko, (ok) =>
+        NativeNotification.ShowWithResult("GUEST LOGIN", secondNotificationBody, okText, koText, (ok) =>
         {
             // As in step one, ok maps to the fourth label, "Yes", confirming guest play.
             if (ok)

@@ -11,7 +11,7 @@ public class SocialRequestsManager : Singleton<SocialRequestsManager>
     private const string BallRequestObjectId = "BALL_REQUEST_OBJECT_ID";
 
     private bool requestsFetched;
-    private int inboxRequetsAmount;
+    private int inboxRequestsAmount;
     public static event RequestsUpdateDele OnRequestsUpdate;
     public delegate void RequestsUpdateDele();
 
@@ -371,15 +371,15 @@ public class SocialRequestsManager : Singleton<SocialRequestsManager>
         onComplete();
     }
 
-    public void FetchPendingRequests(Action callbak = null)
+    public void FetchPendingRequests(Action callback = null)
     {
-        if (callbak == null)
-            callbak = () => { };
+        if (callback == null)
+            callback = () => { };
 
         Singleton<PengiClient>.Instance.GetAppRequests((bool isSuccess, string json) =>
             {
                 OnViberAppRequests(isSuccess, json);
-                callbak();
+                callback();
             });
     }
 	
@@ -391,7 +391,7 @@ public class SocialRequestsManager : Singleton<SocialRequestsManager>
     {
         SocialManager.RefreshInboxOutboxTexts();
         requests.Clear();
-        inboxRequetsAmount = 0;
+        inboxRequestsAmount = 0;
 
         foreach (RequestData requestData in requestsData)
         {
@@ -420,12 +420,12 @@ public class SocialRequestsManager : Singleton<SocialRequestsManager>
             requests.Add(request);
 
             if (request.ShowInInbox)
-                inboxRequetsAmount++;
+                inboxRequestsAmount++;
         }
 
         
         // Count is persisted before listeners fire, so they read the new value.
-        UserData.SetValue("inbox_items", inboxRequetsAmount, true);
+        UserData.SetValue("inbox_items", inboxRequestsAmount, true);
         requestsFetched = true;
 
         if (OnRequestsUpdate != null)
@@ -436,7 +436,7 @@ public class SocialRequestsManager : Singleton<SocialRequestsManager>
 
     public int GetPendingInboxRequetsAmount()
     {
-        return inboxRequetsAmount;
+        return inboxRequestsAmount;
     }
 	
 	private void OnViberAppRequests(bool isSuccess, string responseJSON)
@@ -455,12 +455,12 @@ public class SocialRequestsManager : Singleton<SocialRequestsManager>
                 MALog.ReportError("Error parsing FB JSON response: " + responseJSON, exc.ToString(), LogType.Exception);
                 // On a parse error the previous count is written back, leaving the stored inbox
                 // count unchanged.
-                UserData.SetValue("inbox_items", inboxRequetsAmount, true);
+                UserData.SetValue("inbox_items", inboxRequestsAmount, true);
             }
         }
         else
         {
-            UserData.SetValue("inbox_items", inboxRequetsAmount, true);
+            UserData.SetValue("inbox_items", inboxRequestsAmount, true);
         }
     }
 	
@@ -472,7 +472,7 @@ public class SocialRequestsManager : Singleton<SocialRequestsManager>
 			{
                 SocialManager.RefreshInboxOutboxTexts();
 				requests.Clear();
-				inboxRequetsAmount = 0;
+				inboxRequestsAmount = 0;
 				try {
 					RequestsData requestsData = JsonConvert.DeserializeObject<RequestsData>(result.Text);
 					foreach (RequestData requestData in requestsData.data) {
@@ -493,9 +493,9 @@ public class SocialRequestsManager : Singleton<SocialRequestsManager>
 						SocialRequest request = new SocialRequest(requestData.id, friendFrom, GetRequestObject(requestData.@object.id), requestData.action_type, requestData.data);
 						requests.Add(request);
 						if (request.ShowInInbox)
-							inboxRequetsAmount++;
+							inboxRequestsAmount++;
 					}
-                    UserData.SetValue("inbox_items", inboxRequetsAmount, true);
+                    UserData.SetValue("inbox_items", inboxRequestsAmount, true);
 					requestsFetched = true;
 				                    
 				    if (OnRequestsUpdate != null) {
@@ -503,10 +503,10 @@ public class SocialRequestsManager : Singleton<SocialRequestsManager>
 				    }
 				} catch (JsonSerializationException exc) {
 					MALog.ReportError("Error parsing FB JSON response: " + result.Text, exc.ToString(), LogType.Exception);
-                    UserData.SetValue("inbox_items", inboxRequetsAmount, true);
+                    UserData.SetValue("inbox_items", inboxRequestsAmount, true);
 				}
 			} else {
-                UserData.SetValue("inbox_items", inboxRequetsAmount, true);
+                UserData.SetValue("inbox_items", inboxRequestsAmount, true);
 			}
 		}
 		catch (System.Exception exc)
@@ -590,13 +590,13 @@ public class SocialRequestsManager : Singleton<SocialRequestsManager>
     }
 
     /// <summary>
-    /// Despite its name, toIDs is a single recipient id and is wrapped in an array.
+    /// toID is a single recipient id and is wrapped in an array.
     /// </summary>
-    public void SendWorldUnlock(string source, string world, string toIDs, System.Action<bool> facebookDelegate)
+    public void SendWorldUnlock(string source, string world, string toID, System.Action<bool> facebookDelegate)
     {
         string message = string.Format(SocialManager.OutboxGiveWorldUnlockText, Singleton<UserData>.Instance.FirstName);
 
-        this.SendSendRequest(source, RequestObject.WorldUnlock, message, new string[] { toIDs }, facebookDelegate, world);
+        this.SendSendRequest(source, RequestObject.WorldUnlock, message, new string[] { toID }, facebookDelegate, world);
     }
 
     /// <summary>
