@@ -43,8 +43,8 @@ public class BombAboutToExplodeController : MonoBehaviour
 		Singleton<GameManager>.Instance.SetGamePaused(true);
 		// int.Parse throws on a non-numeric setting, which would end Start before the labels and
 		// banners are set.
-		buyTurnsCost = (int.Parse(SettingsData.GetDefault("timebomb_turns_price_gems", "15")));
-		buyNumberOfTurns = (int.Parse(SettingsData.GetDefault("timebomb_turns_number", "5")));
+		buyTurnsCost = int.Parse(SettingsData.GetDefault("timebomb_turns_price_gems", "15"));
+		buyNumberOfTurns = int.Parse(SettingsData.GetDefault("timebomb_turns_number", "5"));
 		NumberOfBallsTextMesh.text = string.Format("{0}", buyNumberOfTurns);
 		ReplayCostTextMesh.text = buyTurnsCost.ToString();
 
