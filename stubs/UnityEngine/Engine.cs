@@ -20,7 +20,7 @@ namespace UnityEngine
 		internal static Dictionary<string, Object> assets = new Dictionary<string, Object>();
 		static Dictionary<string, Type> sceneTypes = new Dictionary<string, Type>();
 		static Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
-		const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+		const BindingFlags DeclaredMembers = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
 		internal static Component Attach(GameObject go, Type type) { return Attach(go, (Component)Activator.CreateInstance(type, true)); }
 
@@ -68,7 +68,7 @@ namespace UnityEngine
 			if (methods.TryGetValue((type, name), out m))
 				return m;
 			for (var t = type; m == null && t != typeof(Component); t = t.BaseType)
-				m = t.GetMethods(Fields).FirstOrDefault(x => x.Name == name && x.GetParameters().Length <= 1);
+				m = t.GetMethods(DeclaredMembers).FirstOrDefault(x => x.Name == name && x.GetParameters().Length <= 1);
 			return methods[(type, name)] = m;
 		}
 
@@ -280,7 +280,7 @@ namespace UnityEngine
 		static void Repoint(Component c, Dictionary<object, object> map)
 		{
 			for (var t = c.GetType(); t != typeof(Component); t = t.BaseType)
-				foreach (var f in t.GetFields(Fields))
+				foreach (var f in t.GetFields(DeclaredMembers))
 				{
 					var value = f.GetValue(c);
 					object mapped;
@@ -353,7 +353,7 @@ namespace UnityEngine
 			var types = new List<Type>();
 			for (var t = c.GetType(); t != null && t.Assembly != typeof(Engine).Assembly; t = t.BaseType)
 				types.Insert(0, t);
-			foreach (var f in types.SelectMany(t => t.GetFields(Fields)))
+			foreach (var f in types.SelectMany(t => t.GetFields(DeclaredMembers)))
 			{
 				if (!f.IsPublic)
 					continue;
