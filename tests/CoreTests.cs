@@ -54,7 +54,7 @@ public class CoreTests : GameTest
 		Assert.DoesNotContain(Logs, l => l.StartsWith("Exception: "));
 	}
 
-	// Job 16: products from store.json, the default one ticked, pick one, unpaid buy fails, close.
+	// Products from store.json, the default one ticked, pick one, unpaid buy fails, close.
 	[Fact]
 	public void GemStoreBuysThePickedProductAndFailsUnpaid()
 	{
@@ -83,7 +83,7 @@ public class CoreTests : GameTest
 		NoExceptions();
 	}
 
-	// Job 5: a bundle rule on store_closed shows the product's rewards and price; unpaid buy fails.
+	// A bundle rule on store_closed shows the product's rewards and price; unpaid buy fails.
 	[Fact]
 	public void BundleOfferShowsTheProductAndFailsUnpaid()
 	{
@@ -113,7 +113,7 @@ public class CoreTests : GameTest
 		NoExceptions();
 	}
 
-	// Job 6: two dialogs at once are shown one after the other; the last returns to the screen below.
+	// Two dialogs at once are shown one after the other; the last returns to the screen below.
 	[Fact]
 	public void QueuedDialogsFollowEachOtherBackToTheScreenBelow()
 	{
@@ -139,7 +139,7 @@ public class CoreTests : GameTest
 		NoExceptions();
 	}
 
-	// Job 24: a login_request rule offers the sign-in gems; LoginButton signs in and gives them.
+	// A login_request rule offers the sign-in gems; LoginButton signs in and gives them.
 	[Fact]
 	public void LoginRequestRuleSignsInAndGivesTheGems()
 	{

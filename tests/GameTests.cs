@@ -6,7 +6,7 @@ using Xunit;
 using Popup = BoostersPopupController.BoosterPopupType;
 
 /// <summary>
-/// The game-side jobs: time bomb, boomerang, boosters, red-pegs tutorial, free gems, Play Games,
+/// The game side: time bomb, boomerang, boosters, red-pegs tutorial, free gems, Play Games,
 /// map avatars and the map inbox button.
 /// </summary>
 public class GameTests : GameTest

@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Sign-in screens, invites and the leaderboard (jobs 8-11, 15, 23, 25, 28, 30) and the rules they rest on.
+/// Sign-in screens, invites and the leaderboard, and the rules they rest on.
 /// </summary>
 public class LoginInviteTests : GameTest, IDisposable
 {
@@ -74,7 +74,7 @@ public class LoginInviteTests : GameTest, IDisposable
 	}
 
 	[Fact]
-	public void Job8_EmailInviteOpensEscapedMailto()
+	public void EmailInviteOpensEscapedMailto()
 	{
 		Setting("invite_title_email", "Tom & Jerry=fun");
 		EmailInviteHelper.InviteByEmail("map");
@@ -82,7 +82,7 @@ public class LoginInviteTests : GameTest, IDisposable
 	}
 
 	[Fact]
-	public void Job9_MessengerInviteElseList()
+	public void MessengerInviteElseList()
 	{
 		Driver.SetAndroidAnswer("canSendFacebookMessage", true);
 		FacebookInviteHelper.InviteByFacebook("map", () => done++);
@@ -110,7 +110,7 @@ public class LoginInviteTests : GameTest, IDisposable
 	}
 
 	[Fact]
-	public void Job10_LoginScreenSignsInAndCloses_V2_V3()
+	public void LoginScreenSignsInAndCloses_V2_V3()
 	{
 		FacebookLoginController.ShowCheckVersion("map", () => done++);
 		Frames(2);
@@ -145,7 +145,7 @@ public class LoginInviteTests : GameTest, IDisposable
 	}
 
 	[Fact]
-	public void Job10_ThreeStepLoginWaitsForScores_InsistOffersGuest()
+	public void ThreeStepLoginWaitsForScores_InsistOffersGuest()
 	{
 		FacebookLoginController.Show("map", () => done++, "FacebookLogin", true);
 		Frames(2);
@@ -171,7 +171,7 @@ public class LoginInviteTests : GameTest, IDisposable
 	}
 
 	[Fact]
-	public void Job11_RequestsPopupCloses_RewardedInvites()
+	public void RequestsPopupCloses_RewardedInvites()
 	{
 		SignIn();
 		FacebookRequestsController.ShowPop(InboxPopup.MessageWindowType.Inbox, "map", () => done++);
@@ -194,7 +194,7 @@ public class LoginInviteTests : GameTest, IDisposable
 	}
 
 	[Fact]
-	public void Job15_LeaderboardSignedOutThenRanked()
+	public void LeaderboardSignedOutThenRanked()
 	{
 		Board(3);
 		Assert.True(Active("NotConnectedGameObject"));
@@ -215,7 +215,7 @@ public class LoginInviteTests : GameTest, IDisposable
 	}
 
 	[Fact]
-	public void Job23_InviteButtonSignsInFirst()
+	public void InviteButtonSignsInFirst()
 	{
 		Driver.Spawn<InviteFriendsSingleButton>();
 		Frames(1);
@@ -236,7 +236,7 @@ public class LoginInviteTests : GameTest, IDisposable
 	}
 
 	[Fact]
-	public void Job25_TwoStepGuestLogin()
+	public void TwoStepGuestLogin()
 	{
 		LoginTwoStepsController.ShowLogin(() => done++);
 		Frames(1);
@@ -268,7 +268,7 @@ public class LoginInviteTests : GameTest, IDisposable
 	}
 
 	[Fact]
-	public void Job28_SmsInvite()
+	public void SmsInvite()
 	{
 		SMSInviteHelper.InviteBySMS("map");
 		Assert.Contains("Android inviteBySms Come play with me: " + Url, Logs);
@@ -276,7 +276,7 @@ public class LoginInviteTests : GameTest, IDisposable
 	}
 
 	[Fact]
-	public void Job30_WhatsAppInviteOrNotInstalled()
+	public void WhatsAppInviteOrNotInstalled()
 	{
 		// The message is one query value: '#', '&' and '?' in it stay part of the text.
 		Setting("invite_message_whatsapp", "Beat #1 score:");

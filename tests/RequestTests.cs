@@ -7,7 +7,7 @@ using Xunit;
 using W = InboxPopup.MessageWindowType;
 
 /// <summary>
-/// Jobs 17-22 and 29: the requests popup in each of its modes, and the pending requests kept by
+/// The requests popup in each of its modes, and the pending requests kept by
 /// SocialRequestsManager, on the sample address book (players Omer, Maya, Yoni; three non-players).
 /// </summary>
 public class RequestTests : GameTest
@@ -63,7 +63,7 @@ public class RequestTests : GameTest
 	}
 
 	[Fact]
-	public void Job17_InboxAcceptsTheTickedRequests()
+	public void InboxAcceptsTheTickedRequests()
 	{
 		AddRequest("4", Maya, "Ball", "askfor");
 		SignIn();
@@ -86,7 +86,7 @@ public class RequestTests : GameTest
 	}
 
 	[Fact]
-	public void Job18_SendLivesToPlayersAndInvitesTheOthers()
+	public void SendLivesToPlayersAndInvitesTheOthers()
 	{
 		SignIn();
 		Open(W.SendLives);
@@ -107,7 +107,7 @@ public class RequestTests : GameTest
 	}
 
 	[Fact]
-	public void Job19_RequestLivesAsksPlayersAndInvitesTheOthers()
+	public void RequestLivesAsksPlayersAndInvitesTheOthers()
 	{
 		Setting("auto_send_life_on_accept", "false");
 		SignIn();
@@ -123,7 +123,7 @@ public class RequestTests : GameTest
 	}
 
 	[Fact]
-	public void Job20_InviteFriendsFromTheList()
+	public void InviteFriendsFromTheList()
 	{
 		SignIn();
 		Open(W.InviteFriends);
@@ -140,7 +140,7 @@ public class RequestTests : GameTest
 	}
 
 	[Fact]
-	public void Job21_AskForAWorldUnlockThenAFriendsGiftCounts()
+	public void AskForAWorldUnlockThenAFriendsGiftCounts()
 	{
 		SignIn();
 		Open(W.RequestWorldUnlock);
@@ -161,7 +161,7 @@ public class RequestTests : GameTest
 	}
 
 	[Fact]
-	public void Job22_AskPlayersForBalls()
+	public void AskPlayersForBalls()
 	{
 		SignIn();
 		Open(W.RequestBalls);
@@ -177,7 +177,7 @@ public class RequestTests : GameTest
 	}
 
 	[Fact]
-	public void Job29_FetchDeleteAndClearPendingRequests()
+	public void FetchDeleteAndClearPendingRequests()
 	{
 		bool killed = false;
 		Manager.KillUserDelRequests(() => killed = true);
